@@ -69,7 +69,7 @@ public class Main : Panel
 	{
 		main = this;
 
-		OS.WindowBorderless = false;
+		OS.WindowBorderless = true;
 		GetTree().Root.TransparentBg = true;
 
 		sizeY = RectSize.y;
@@ -160,12 +160,8 @@ public class Main : Panel
 	{
 		if (activity == CurrentActivity.Work)
 		{
-			// Rounds go 1..N and then wrap; the long break follows the work period that brings the
-			// count to N, e.g. N=4 gives short, short, long after rounds 2, 3 and 4.
-			currentRound++;
-			if (currentRound > Settings.settings.rounds.value)
-				currentRound = 1;
-
+			// Rounds count the work periods 1..N; the long break follows the Nth, e.g. N=4 gives
+			// short, short, short, long.
 			if (currentRound == Settings.settings.rounds.value)
 			{
 				SetActivity(CurrentActivity.LongBreak);
@@ -177,6 +173,11 @@ public class Main : Panel
 		}
 		else
 		{
+			// The next work period is the next round, wrapping to 1 after N.
+			currentRound++;
+			if (currentRound > Settings.settings.rounds.value)
+				currentRound = 1;
+
 			SetActivity(CurrentActivity.Work);
 		}
 

@@ -27,12 +27,13 @@ public class Settings : VBoxContainer
 		if(reset == false)
 			data = SaveData.Load();
 
-		// Each parse calls Main.Reset, so loading also resets the running period.
+		// Rounds are set first: each parse calls Main.Reset, which shows them with the durations
+		// and resets the running period.
+		rounds.value = data.rounds;
 		workTimer.ParseText(data.workTimer);
 		shortBreakTimer.ParseText(data.shortBreakTimer);
 		longBreakTimer.ParseText(data.longBreakTimer);
 
-		rounds.value = data.rounds;
 		autoAdvance.Pressed = data.autoAdvance;
 		volumeSlider.Value = data.volumeSlider;
 	}
