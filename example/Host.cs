@@ -126,11 +126,11 @@ public class Host
 				Find<Control>(words[1]).EmitSignal("mouse_exited");
 				break;
 			case "type":
-				Find<LineEdit>(words[1]).Text = text;
-				break;
 			case "enter":
-				Find<LineEdit>(words[1]).Text = text;
-				Find<LineEdit>(words[1]).EmitSignal("text_entered", text);
+				LineEdit field = Find<LineEdit>(words[1]);
+				field.Text = text;
+				if (words[0] == "enter")
+					field.EmitSignal("text_entered", text);
 				break;
 			case "unfocus":
 				Find<LineEdit>(words[1]).EmitSignal("focus_exited");

@@ -7,9 +7,9 @@ namespace Godot
 {
 	public class Tween : Node
 	{
-		public enum TransitionType { Linear, Sine, Quint, Quart, Quad, Expo, Elastic, Cubic, Circ, Bounce, Back }
+		public enum TransitionType { Linear, Quint }
 
-		public enum EaseType { In, Out, InOut, OutIn }
+		public enum EaseType { InOut }
 
 		private class Interpolation
 		{
