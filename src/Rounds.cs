@@ -33,6 +33,7 @@ public class Rounds : Panel
 	public void ParseText(string incoming)
 	{
 		int cat = 0;
+		int old = m_value;
 		// Values below min are raised to min, e.g. 0 becomes 1. Text that is not a number puts the
 		// old value back.
 		if (Int32.TryParse(incoming, out cat))
@@ -45,8 +46,9 @@ public class Rounds : Panel
 				currentTime.Text = min.ToString();
 			}
 
-			// Only a successful parse resets the current period.
-			Main.main?.Reset();
+			// Only a successful parse that changes the value resets the current period.
+			if (m_value != old)
+				Main.main?.Reset();
 		}
 		else
 		{

@@ -17,7 +17,9 @@ public class Timer : Node
 	void ExitedFocus()
 	{
 		currentTime.Select(0, 0);
-		ParseText(currentTime.Text);
+		// A field left unchanged keeps the running period as it is.
+		if (currentTime.Text != TimeSpan.FromSeconds(getSeconds).ToShortForm())
+			ParseText(currentTime.Text);
 	}
 
 	public void ParseText(string value)

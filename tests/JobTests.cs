@@ -127,6 +127,11 @@ public class JobTests
 
 		Run.Go(host, "type ShortBreak/Container/LineEdit 1:2:3", "unfocus ShortBreak/Container/LineEdit", "enter LongBreak/Container/LineEdit abc");
 		Assert.Equal(new[] { "01:30", "01:02:03", "15:00", "4" }, Run.Fields());
+
+		// Leaving a field unchanged keeps the running period.
+		Run.Go(host, "click Large/Play", "wait 1", "unfocus WorkControl/Container/LineEdit");
+		Assert.Equal("01:29", host.Large().timer.Text);
+		Assert.True(host.Main.visualTimer.Pressed);
 	}
 
 	[Fact]
@@ -141,6 +146,11 @@ public class JobTests
 		Run.Go(host, "enter Settings/Rounds/Container/LineEdit x");
 		Assert.Equal("1", Settings.settings.rounds.currentTime.Text);
 		Assert.Equal(1, Settings.settings.rounds.value);
+
+		// Leaving the field, or entering the same value, keeps the running period.
+		Run.Go(host, "click Large/Play", "wait 1", "unfocus Settings/Rounds/Container/LineEdit", "enter Settings/Rounds/Container/LineEdit 01");
+		Assert.Equal("29:59", host.Large().timer.Text);
+		Assert.True(host.Main.visualTimer.Pressed);
 	}
 
 	[Fact]
