@@ -45,11 +45,11 @@ public class SaveData : Node
 			Directory.CreateDirectory(saveLocation);
 
 			XmlSerializer serializer = new XmlSerializer(typeof(ConfigData));
-			StreamWriter writer = new StreamWriter(saveLocation + configFile);
-
-			GD.Print("Save to: " + saveLocation);
-			serializer.Serialize(writer, saveData);
-			writer.Close();
+			using (StreamWriter writer = new StreamWriter(saveLocation + configFile))
+			{
+				GD.Print("Save to: " + saveLocation);
+				serializer.Serialize(writer, saveData);
+			}
 		}
 		catch (Exception e)
 		{
