@@ -368,8 +368,9 @@ public class Main : Panel
 	{
 		if (@event is InputEventKey k)
 		{
-			// Space toggles play anywhere in the window, whichever control has focus.
-			if (k.Pressed && k.Scancode == (uint) KeyList.Space)
+			// Space toggles play anywhere in the window, whichever control has focus; a held key's
+			// repeats are not presses.
+			if (k.Pressed && !k.Echo && k.Scancode == (uint) KeyList.Space)
 				visualTimer.Pressed = !visualTimer.Pressed;
 		}
 

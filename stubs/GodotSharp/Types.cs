@@ -88,6 +88,7 @@ namespace Godot
 	{
 		public bool Pressed { get; set; }
 		public uint Scancode { get; set; }
+		public bool Echo { get; set; }
 	}
 
 	public enum KeyList
