@@ -27,12 +27,12 @@ namespace NotifySystem
             {
                 if (b.Pressed)
                 {
-                    OpenWindow();
+                    CloseWindow();
                 }
             }
         }
 
-        void OpenWindow()
+        void CloseWindow()
         {
             Visible = false;
             timer = 0;
@@ -50,14 +50,14 @@ namespace Godot
         /// </summary>
         public static Vector2[] SizeToArea(this Control control, Control parent)
         {
-            Vector2 si = control.RectSize * parent.RectScale;
+            Vector2 size = control.RectSize * parent.RectScale;
 
             return new Vector2[]
             {
                 control.RectGlobalPosition,
-                new Vector2(control.RectGlobalPosition.x + si.x, control.RectGlobalPosition.y),
-                control.RectGlobalPosition + si,
-                new Vector2(control.RectGlobalPosition.x, control.RectGlobalPosition.y + si.y),
+                new Vector2(control.RectGlobalPosition.x + size.x, control.RectGlobalPosition.y),
+                control.RectGlobalPosition + size,
+                new Vector2(control.RectGlobalPosition.x, control.RectGlobalPosition.y + size.y),
             };
         }
     }
