@@ -224,7 +224,7 @@ public class Host
 			$"layout {string.Join(" + ", new[] { large, small }.Where(s => s.Visible && s.Modulate.a > 0).Select(s => s.Name + (s.Modulate.a < 1 ? $" ({s.Modulate.a:0.##})" : "")))}"
 				+ $" | settings {(panel.RectPosition.x == 0 ? "open" : panel.RectPosition.x == panel.RectSize.x ? "closed" : "sliding")} at {panel.RectPosition}, timer at {timers.RectPosition}",
 			$"fields: work {settings.workTimer.currentTime.Text}, short {settings.shortBreakTimer.currentTime.Text}, long {settings.longBreakTimer.currentTime.Text},"
-				+ $" rounds {settings.rounds.currentTime.Text}, auto-advance {OnOff(settings.autoAdvance.Pressed)}, volume {settings.volumeSlider.Value} ({Main.audioPlayer.VolumeDb} dB)",
+				+ $" rounds {settings.rounds.roundsField.Text}, auto-advance {OnOff(settings.autoAdvance.Pressed)}, volume {settings.volumeSlider.Value} ({Main.audioPlayer.VolumeDb} dB)",
 			$"window: at {OS.WindowPosition}, size {OS.WindowSize}, {(OS.WindowMinimized ? "minimized" : "shown")}, on top {OnOff(OS.IsWindowAlwaysOnTop())},"
 				+ $" {(OS.WindowBorderless ? "borderless" : "bordered")}, transparent {OnOff(Tree.Root.TransparentBg)}, alpha {Main.Modulate.a},"
 				+ $" passthrough {string.Join(" ", passthrough)}, attention asked {OS.AttentionRequests}x",

@@ -6,7 +6,7 @@ public class Rounds : Panel
 	[Export] public int min = 1;
 	private int m_value = 4;
 
-	public LineEdit currentTime => GetNode<LineEdit>("Container/LineEdit");
+	public LineEdit roundsField => GetNode<LineEdit>("Container/LineEdit");
 
 	public int value
 	{
@@ -14,36 +14,36 @@ public class Rounds : Panel
 		set
 		{
 			m_value = value;
-			currentTime.Text = value.ToString();
+			roundsField.Text = value.ToString();
 		}
 	}
 
 	public override void _Ready()
 	{
-		currentTime.Connect( "text_entered", this, "ParseText");
-		currentTime.Connect("focus_exited", this, "ExitedFocus");
+		roundsField.Connect( "text_entered", this, "ParseText");
+		roundsField.Connect("focus_exited", this, "ExitedFocus");
 	}
 
 	void ExitedFocus()
 	{
-		currentTime.Select(0, 0);
-		ParseText(currentTime.Text);
+		roundsField.Select(0, 0);
+		ParseText(roundsField.Text);
 	}
 
 	public void ParseText(string incoming)
 	{
-		int cat = 0;
+		int parsed = 0;
 		int old = m_value;
 		// Values below min are raised to min, e.g. 0 becomes 1. Text that is not a number puts the
 		// old value back.
-		if (Int32.TryParse(incoming, out cat))
+		if (Int32.TryParse(incoming, out parsed))
 		{
-			m_value = cat;
+			m_value = parsed;
 			
-			if (cat < min)
+			if (parsed < min)
 			{
 				m_value = min;
-				currentTime.Text = min.ToString();
+				roundsField.Text = min.ToString();
 			}
 
 			// Only a successful parse that changes the value resets the current period.
@@ -52,7 +52,7 @@ public class Rounds : Panel
 		}
 		else
 		{
-			currentTime.Text = m_value.ToString();
+			roundsField.Text = m_value.ToString();
 		}
 	}
 

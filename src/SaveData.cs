@@ -24,7 +24,7 @@ public class SaveData : Node
 
 	public static readonly string configFile = "/Config.xml";
 
-	public static ConfigData emptyStruct = new ConfigData
+	public static ConfigData defaultConfig = new ConfigData
 	{
 		workTimer = "00:30:00",
 		shortBreakTimer = "00:05:00",
@@ -68,7 +68,7 @@ public class SaveData : Node
 			StreamReader reader = new StreamReader(location);
 
 			// An unreadable file falls back to the defaults instead of failing startup.
-			ConfigData data = emptyStruct;
+			ConfigData data = defaultConfig;
 			try
 			{
 				data = (ConfigData) serializer.Deserialize(reader);
@@ -84,7 +84,7 @@ public class SaveData : Node
 			return data;
 		}
 		GD.Print("File does not exist");
-		return emptyStruct;
+		return defaultConfig;
 	}
 
 }

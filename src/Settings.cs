@@ -18,11 +18,11 @@ public class Settings : VBoxContainer
 	}
 
 	/// <summary>
-	/// Passing true skips the file and applies the defaults in SaveData.emptyStruct.
+	/// Passing true skips the file and applies the defaults in SaveData.defaultConfig.
 	/// </summary>
 	public void Load(bool reset)
 	{
-		SaveData.ConfigData data = SaveData.emptyStruct;
+		SaveData.ConfigData data = SaveData.defaultConfig;
 		
 		if(reset == false)
 			data = SaveData.Load();

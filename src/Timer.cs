@@ -3,7 +3,7 @@ using System;
 
 public class Timer : Node
 {
-	private TimeSpan myTimer;
+	private TimeSpan duration;
 	public LineEdit currentTime => GetNode<LineEdit>("Container/LineEdit");
 
 	public override void _Ready()
@@ -28,15 +28,15 @@ public class Timer : Node
 		// e.g. "90" shows as "01:30".
 		if (value.ParseTime(out TimeSpan result))
 		{
-			myTimer = result;
+			duration = result;
 			Main.main?.Reset();
 		}
 		currentTime.Text = TimeSpan.FromSeconds(getSeconds).ToShortForm();
 	}
 
-	public TimeSpan getTime => myTimer;
+	public TimeSpan getTime => duration;
 
-	public int getSeconds => (int) myTimer.TotalSeconds;
+	public int getSeconds => (int) duration.TotalSeconds;
 
 }
 

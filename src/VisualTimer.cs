@@ -79,7 +79,7 @@ public class VisualTimer : Control
 		}
 	}
 
-	public NodePath cPath
+	public NodePath currentPath
 	{
 		get
 		{

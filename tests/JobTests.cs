@@ -144,7 +144,7 @@ public class JobTests
 		Assert.Equal("1/1", host.Large().rounds.Text);
 
 		Run.Go(host, "enter Settings/Rounds/Container/LineEdit x");
-		Assert.Equal("1", Settings.settings.rounds.currentTime.Text);
+		Assert.Equal("1", Settings.settings.rounds.roundsField.Text);
 		Assert.Equal(1, Settings.settings.rounds.value);
 
 		// Leaving the field, or entering the same value, keeps the running period.

@@ -30,9 +30,9 @@ public class RuleTests
 	public void LoadGivesTheDefaultsForAMissingOrCorruptFile()
 	{
 		Run.Config(null);
-		Assert.Equal(SaveData.emptyStruct, SaveData.Load());
+		Assert.Equal(SaveData.defaultConfig, SaveData.Load());
 
 		Run.Config("<ConfigData><rounds>x</rounds>");
-		Assert.Equal(SaveData.emptyStruct, SaveData.Load());
+		Assert.Equal(SaveData.defaultConfig, SaveData.Load());
 	}
 }

@@ -48,6 +48,6 @@ internal static class Run
 	public static string[] Fields() => new[]
 	{
 		Settings.settings.workTimer.currentTime.Text, Settings.settings.shortBreakTimer.currentTime.Text,
-		Settings.settings.longBreakTimer.currentTime.Text, Settings.settings.rounds.currentTime.Text,
+		Settings.settings.longBreakTimer.currentTime.Text, Settings.settings.rounds.roundsField.Text,
 	};
 }
