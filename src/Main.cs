@@ -220,13 +220,13 @@ public class Main : Panel
 
 		if(configOpen)
 		{
-			tween.InterpolateProperty(settingsHolder, "rect_position", settingsHolder.RectPosition, new Vector2(0, 0), duration, type, ease);
+			tween.InterpolateProperty(settingsHolder, "rect_position", settingsHolder.RectPosition, Vector2.Zero, duration, type, ease);
 			tween.InterpolateProperty(visualTimer, "rect_position", visualTimer.RectPosition, new Vector2(-parent.RectSize.x, 0), duration, type, ease);
 		}
 		else
 		{
 			tween.InterpolateProperty(settingsHolder, "rect_position", settingsHolder.RectPosition, new Vector2(parent.RectSize.x, 0), duration, type, ease);
-			tween.InterpolateProperty(visualTimer, "rect_position", visualTimer.RectPosition, new Vector2(0, 0), duration, type, ease);
+			tween.InterpolateProperty(visualTimer, "rect_position", visualTimer.RectPosition, Vector2.Zero, duration, type, ease);
 
 		}
 

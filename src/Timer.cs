@@ -90,8 +90,7 @@ internal static class TimeExtensions
 		}
 		catch (Exception)
 		{
-			TimeSpan r = new TimeSpan();
-			result = r;
+			result = new TimeSpan();
 			return false;
 		}
 	}
