@@ -1,4 +1,4 @@
-// One test a job of ../shared/jobs.md, through the tree and the actions of the host example.
+// One test for each thing a user does with the timer, through the tree and the actions of the host example.
 using System.Collections.Generic;
 using System.Linq;
 using Godot;
